@@ -154,6 +154,9 @@ namespace Intel.EVLEVIA.Common.UI.Controls
 
             ButtonMoveToDefault.Click += ButtonMoveToDefault_Click;
 
+            ButtonDone.Click += ButtonDone_Click;
+            ButtonCancel.Click += ButtonCancel_Click;
+
             StackPanelHour.MouseEnter += StackPanelHour_MouseEnter;
             StackPanelHour.MouseLeave += StackPanelHour_MouseLeave;
 
@@ -877,6 +880,16 @@ namespace Intel.EVLEVIA.Common.UI.Controls
         private void OnTitleMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
+        }
+
+        private void ButtonDone_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
         }
 
         private void ButtonMoveToDefault_Click(object sender, RoutedEventArgs e)
