@@ -880,6 +880,12 @@ namespace Intel.EVLEVIA.Common.UI.Controls
         private void OnTitleMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
+            // DragMove returns once the button is released. Away from home, the "o" button can
+            // send the window back.
+            if (Left != _defaulLocation.X || Top != _defaulLocation.Y)
+            {
+                ButtonMoveToDefault.Visibility = Visibility.Visible;
+            }
         }
 
         private void ButtonDone_Click(object sender, RoutedEventArgs e)
