@@ -810,7 +810,8 @@ namespace Intel.EVLEVIA.Common.UI.Controls
 
         private void MoveToDefaultLocationAnimated()
         {
-            // The window moves one unit per axis per loop pass, with a 1 ms sleep between passes.
+            // The window moves at most one unit per axis per loop pass, with a 1 ms sleep between
+            // passes, so a fractional offset left by a drag on a scaled display closes too.
             // The loop runs on the UI thread until both offsets are within 0.001.
             bool isFinish = false;
             double dx, dy;
@@ -820,11 +821,11 @@ namespace Intel.EVLEVIA.Common.UI.Controls
                 dy = Top - _defaulLocation.Y;
                 if (Math.Abs(dx) > 0.001)
                 {
-                    Left += ((dx < 0) ? 1 : (-1));
+                    Left += ((dx < 0) ? 1 : (-1)) * Math.Min(1, Math.Abs(dx));
                 }
                 if (Math.Abs(dy) > 0.001)
                 {
-                    Top += ((dy < 0) ? 1 : (-1));
+                    Top += ((dy < 0) ? 1 : (-1)) * Math.Min(1, Math.Abs(dy));
                 }
                 isFinish = Math.Abs(dx) <= 0.001 && Math.Abs(dy) <= 0.001;
                 Thread.Sleep(1);
