@@ -180,7 +180,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
 
         /// <summary>
         /// Displays time-view based on <paramref name="time"/>
-        ///  Hour value set as empty value [MinuteIncrement]
+        ///  (Hour value can be stepped to an empty value [MinuteIncrement])
         /// </summary>
         /// <param name="title">the view Title</param>        
         /// <param name="day">the day to display</param>
@@ -188,7 +188,8 @@ namespace Intel.EVLEVIA.Common.UI.Controls
         public DayTimePickerView(string title, string day, TimeSpan time, bool isEmptyValueEnabled)
             : this()
         {
-            var dt = new DateTime(1, 1, 1, time.Hours, time.Minutes, 0);
+            var dt = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, time.Hours, time.Minutes,
+                                  0);
             InitilizingInfo(title, day, dt, isEmptyValueEnabled);
         }
 
