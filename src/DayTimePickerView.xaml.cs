@@ -284,25 +284,25 @@ namespace Intel.EVLEVIA.Common.UI.Controls
                             // Afternoon hours are folded into 1–11. For example, 15 becomes 3 with
                             // the second designator.
                             _hour = _hour % 12;
-                            _currentMeridian = _meridians.IndexOf(_meridians[1].ToUpper());
+                            _currentMeridian = _meridians.IndexOf(_meridians[1]);
                         }
                         else if (_hour == 0)
                         {
                             // Midnight is shown as 12 with the first designator, as a 12-hour
                             // clock reads it.
                             _hour = 12;
-                            _currentMeridian = _meridians.IndexOf(_meridians[0].ToUpper());
+                            _currentMeridian = _meridians.IndexOf(_meridians[0]);
                         }
                         else
                         {
                             // Hours 1–12 keep their number, and the designator is taken from the
                             // formatted string. Noon therefore stays 12 with the second
                             // designator.
-                            var temp = _meridians[0].ToUpper();
+                            var temp = _meridians[0];
                             if (
                                 time.ToShortTimeString().ToUpper().Contains(_meridians[1].ToUpper()))
                             {
-                                temp = _meridians[1].ToUpper();
+                                temp = _meridians[1];
                             }
                             if (_meridians.Contains(temp))
                             {
@@ -336,7 +336,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
 
                         // An empty value still picks the first designator, so stepping the hour
                         // out of the empty state starts in the morning half.
-                        string temp = _meridians[0].ToUpper();
+                        string temp = _meridians[0];
                         _currentMeridian = _meridians.IndexOf(temp);
                     }
                     else
