@@ -813,7 +813,8 @@ namespace Intel.EVLEVIA.Common.UI.Controls
         {
             // The window moves at most one unit per axis per loop pass, with a 1 ms sleep between
             // passes, so a fractional offset left by a drag on a scaled display closes too.
-            // The loop runs on the UI thread until both offsets are within 0.001.
+            // The loop runs on the UI thread and ends with the pass that starts within one unit on
+            // both axes: that pass lands on home, or as near as a scaled display's pixels allow.
             bool isFinish = false;
             double dx, dy;
             while (!isFinish)
@@ -828,7 +829,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
                 {
                     Top += ((dy < 0) ? 1 : (-1)) * Math.Min(1, Math.Abs(dy));
                 }
-                isFinish = Math.Abs(dx) <= 0.001 && Math.Abs(dy) <= 0.001;
+                isFinish = Math.Abs(dx) <= 1 && Math.Abs(dy) <= 1;
                 Thread.Sleep(1);
             }
             ButtonMoveToDefault.Visibility = Visibility.Hidden;
