@@ -336,8 +336,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
 
                         // An empty value still picks the first designator, so stepping the hour
                         // out of the empty state starts in the morning half.
-                        string temp = _meridians[0];
-                        _currentMeridian = _meridians.IndexOf(temp);
+                        _currentMeridian = _meridians.IndexOf(_meridians[0]);
                     }
                     else
                     {
@@ -549,8 +548,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
                     }
 
                     // The value is stamped as UTC without any conversion from local time.
-                    var newDate = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, hour, _minutes, 0, DateTimeKind.Utc);
-                    return newDate;
+                    return new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, hour, _minutes, 0, DateTimeKind.Utc);
                 }
 
 
