@@ -304,10 +304,7 @@ namespace Intel.EVLEVIA.Common.UI.Controls
                             {
                                 temp = _meridians[1];
                             }
-                            if (_meridians.Contains(temp))
-                            {
-                                _currentMeridian = _meridians.IndexOf(temp);
-                            }
+                            _currentMeridian = _meridians.IndexOf(temp);
                         }
                     }
                     else
